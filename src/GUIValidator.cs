@@ -297,7 +297,7 @@ namespace Vector.ValidationFramework
     {      
       // All handles of the collection are passed on, and the first class in priority order that
       // has a visible error wins.
-      ICollection<long> modelElementHandles = modelElements.GetInternalModelElementHandles();
+      IEnumerable<long> modelElementHandles = modelElements.GetInternalModelElementHandles();
 
       return GetErrorTextBasedOnPriorityAndGroupRules(modelElementHandles, out errorClassOfErrorText);
     }

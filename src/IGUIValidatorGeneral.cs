@@ -17,6 +17,7 @@ namespace Vector.ValidationFramework
 		// Error provider activation
 		void ActivateErrorProvidersForFormatAndModelErrors();
 		void RegisterErrorProviderForErrorClass(uint validationErrorClass, ErrorProvider errorProvider);
+		void SetNumberOfErrorClasses(uint numOfErrorClasses);
 
 		// ----------------
 		// global functions
