@@ -117,8 +117,8 @@ namespace Vector.ValidationFramework
          // since modelObject and modelElementHandle may also occurr in non-assigned controls, we must check for null.
          if (assignedGroup != null)
          {
-            // This throws when LastRequestedValidationDisplayDepth is Unspec, i.e. before a
-            // validation begin has been requested.
+            // This throws when LastRequestedValidationDisplayDepth is Weak or Strong, i.e. when
+            // UpdateValidationDisplayDepthAfterValidation has run since the last validation begin.
             GUIValidator.ApplicationAssert(LastRequestedValidationDisplayDepth == ValidationDisplayDepth.Unspec,
                "You must call IGUIValidatorGroups.BeginModelValidationForAllGroups or IValidationGroup.BeginModelValidationForThisGroup before validation when using groups!");
             // Groups keep separate Weak and Strong states, so a result without a depth cannot be
