@@ -17,38 +17,38 @@ namespace Vector.ValidationFramework
 
       // 64 bit handle: 
       // high 32 bit: hash code of string
-      // low 32 bit: hash code of modelTypeObject only!! 
+      // low 32 bit: hash code of modelElementObject only!! 
       // to determine whether the internal, 64-bit modelElementHandle belongs to
-      // modelTypeObject.
+      // modelElementObject.
       internal static long GenerateInternalModelElementHandle(object modelElementObject, string propertyHandle)
       {
          // string.GetHashCode is not guaranteed to be stable across processes or runtime versions,
          // so handles are meaningful only within the running process. A null propertyHandle throws
          // here.
-         int val2 = propertyHandle.GetHashCode();
+         int propertyHashCode = propertyHandle.GetHashCode();
          // The identity hash ignores any Equals or GetHashCode override, so two equal but distinct
          // objects get different handles.
-         int val1 = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(modelElementObject);
+         int objectHashCode = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(modelElementObject);
 
-         return (GenerateInternalModelElementHandle(val1, val2));
+         return (GenerateInternalModelElementHandle(objectHashCode, propertyHashCode));
       }
 
       internal static long GenerateInternalModelElementHandle(object modelElementObject, int propertyHandle)
       {
-         int val1 = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(modelElementObject);
+         int objectHashCode = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(modelElementObject);
 
-         return (GenerateInternalModelElementHandle(val1, propertyHandle));
+         return (GenerateInternalModelElementHandle(objectHashCode, propertyHandle));
       }
 
       /// <summary>
-      /// Example: val2 = 1 and val1 = -1 give 0x00000001_FFFFFFFF. The mask keeps a negative val1
-      /// from sign-extending over the high half.
+      /// Example: propertyHashCode = 1 and objectHashCode = -1 give 0x00000001_FFFFFFFF. The mask
+      /// keeps a negative objectHashCode from sign-extending over the high half.
       /// </summary>
-      private static long GenerateInternalModelElementHandle(int val1, int val2)
+      private static long GenerateInternalModelElementHandle(int objectHashCode, int propertyHashCode)
       {
-         long ret = val2;
+         long ret = propertyHashCode;
          ret <<= 32;
-         ret |= (((long)val1) & 0xFFFFFFFF);
+         ret |= (((long)objectHashCode) & 0xFFFFFFFF);
 
          return (ret);
       }
@@ -59,12 +59,12 @@ namespace Vector.ValidationFramework
       /// </summary>
       internal static bool BelongsInternalModelElementHandleToObject(long internalModelElementHandle, object modelObject)
       {
-         int val1 = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(modelObject);
+         int objectHashCode = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(modelObject);
 
          // low 32 bit contain hashcode of modelObject
-         int val2 = (int)(internalModelElementHandle & 0xFFFFFFFF);
+         int objectHashCodeInHandle = (int)(internalModelElementHandle & 0xFFFFFFFF);
 
-         return (val1 == val2);
+         return (objectHashCode == objectHashCodeInHandle);
       }
    }
 
