@@ -26,8 +26,7 @@ namespace Vector.ValidationFramework
         /// </summary>
         void IgnoreGUIElement(Control guiElement, bool ignore);
 		/// <summary>
-		/// With no classes given, all error classes are presumably checked; this depends on the
-		/// implementation.
+		/// With no classes given, all error classes are checked.
 		/// </summary>
 		bool HasErrors(Control guiElement, params uint[] errorClasses);
 		void StoreMapping(Control guiElement, Object modelElementObject, Int32 modelElementPropertyHandle);

@@ -37,8 +37,8 @@ namespace Vector.ValidationFramework
         // ignore functions
         void IgnoreModelElement(Object modelElementObject, Int32 modelElementPropertyHandle, bool ignore);
         /// <summary>
-        /// The string handle overload matches the Int32 one, so the two kinds of handle can be used
-        /// interchangeably.
+        /// The string handle overload works like the Int32 one; a string handle and an Int32 handle
+        /// name different model elements.
         /// </summary>
         void IgnoreModelElement(Object modelElementObject, string modelElementPropertyHandle, bool ignore);
     } // IGUIValidatorGeneral

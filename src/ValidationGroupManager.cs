@@ -77,8 +77,8 @@ namespace Vector.ValidationFramework
       #region Other methods
 
       /// <summary>
-      /// Assignments made here do not invalidate the assignment cache, so a cache that is already
-      /// built will not see the new group.
+      /// The new group and its assignment both invalidate the assignment cache, so the next lookup
+      /// sees the new group.
       /// </summary>
       internal IValidationGroup CreateValidationGroup(object modelObject, IValidationGroup parentGroup)
       {
